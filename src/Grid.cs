@@ -38,6 +38,7 @@ namespace LudumDare48
 					if (tiles[x, z])
 					{
 						quad.Position = new Vector(x + .5f, 0.0f, z + .5f);
+						quad.Draw();
 					}
 				}
 			}
@@ -51,8 +52,8 @@ namespace LudumDare48
 			{
 				// This picks random tiles until it finds a free one, so it never returns while no
 				// tile is set.
-				x = (int)(Calc.Rand * Size - 1);
-				z = (int)(Calc.Rand * Size - 1);
+				x = (int)(Calc.Rand * Size);
+				z = (int)(Calc.Rand * Size);
 
 				found = tiles[x, z];
 			}

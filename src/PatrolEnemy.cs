@@ -70,6 +70,7 @@ namespace LudumDare48 {
 			if(PatrolPoints.Count > 0) {
 				pos = PatrolPoints[0];
 				body = new RigidBody(new BoxShape(2, 2, 2));
+				body.AffectedByGravity = false;
 				body.Position = Escape.ToJVector(pos);
 
 				Escape.Physics.AddBody(body);

@@ -14,12 +14,12 @@ namespace LudumDare48 {
 					// Constructing the scenes registers them with the game; they are created after
 					// the window settings are fixed.
 					new Dimension();
-					new Escape();
+					if(args.Length > 0 && args[0] == "editor") new EscapeEditor();
+					else new Escape();
 
-					game.Run();
-					// These run only after game.Run returns.
 					Game.ClearColor = new Vector(0.13f, 0.02f, 0.08f);
 					Game.Blend(true);
+					game.Run();
 				}
 			}
 			catch(System.Exception e) {
