@@ -63,6 +63,15 @@ namespace LudumDare48.Tests {
 			return Escape.ToVector(ball.LinearVelocity);
 		}
 
+		/// <summary>
+		/// Steps through a collapse and sees the same level loaded anew.
+		/// </summary>
+		static void SameLevelComesBack(Game game, EscapeMap map) {
+			game.Step(3);
+			Assert.NotSame(map, Escape.map);
+			Assert.Equal(map.Name, Escape.map.Name);
+		}
+
 		[Fact]
 		public void CubeTypesBounceStickAndKill() {
 			using(Game game = Play.Start(1)) {
@@ -76,9 +85,7 @@ namespace LudumDare48.Tests {
 				EscapeMap map = Escape.map;
 				printed = Play.Printed(() => HitCube(game, CubeProperties.CubeType.Deadly, new Vector(0, 0, 5), new Vector(0, 0, -1), 8));
 				Assert.Contains("audio: collapse", printed);
-				game.Step(3);
-				Assert.NotSame(map, Escape.map);
-				Assert.Equal(map.Name, Escape.map.Name);
+				SameLevelComesBack(game, map);
 			}
 		}
 
@@ -144,9 +151,7 @@ namespace LudumDare48.Tests {
 				map.TimeToCollapse = 0.05f;
 				string printed = Play.Printed(() => game.Step(0.2f));
 				Assert.Contains("audio: collapse", printed);
-				game.Step(3);
-				Assert.NotSame(map, Escape.map);
-				Assert.Equal(map.Name, Escape.map.Name);
+				SameLevelComesBack(game, map);
 				Assert.Equal(30, Escape.map.TimeToCollapse);
 			}
 		}
@@ -157,9 +162,7 @@ namespace LudumDare48.Tests {
 				game.Step(3);
 				EscapeMap map = Escape.map;
 				game.Press(Keys.Escape);
-				game.Step(3);
-				Assert.NotSame(map, Escape.map);
-				Assert.Equal(map.Name, Escape.map.Name);
+				SameLevelComesBack(game, map);
 			}
 			using(Game game = Play.Start(0)) {
 				game.Step(3);
