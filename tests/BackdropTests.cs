@@ -24,7 +24,7 @@ namespace LudumDare48.Tests {
 		}
 
 		[Fact]
-		public void GridGivesOnlyFreeTilesAndDrawsThem() {
+		public async Task GridGivesOnlyFreeTilesAndDrawsThem() {
 			Grid grid = new Grid();
 			grid.Load();
 			grid.Reset(4);
@@ -37,8 +37,8 @@ namespace LudumDare48.Tests {
 			grid.CheckCube(new Vector(1.5f, 0, 1), new Vector(3, 0, 2));
 			grid.CheckCube(new Vector(1, 0, 2.5f), new Vector(2, 0, 1));
 			Task<Vector> last = Task.Run(() => grid.GetRandomPositionOnGrid());
-			Assert.True(last.Wait(5000));
-			Assert.Equal(new Vector(2, 0, 2), last.Result);
+			Assert.Same(last, await Task.WhenAny(last, Task.Delay(5000)));
+			Assert.Equal(new Vector(2, 0, 2), await last);
 			Camera.AutoPosition = new Vector(0, 20, 1);
 			Camera.AutoTarget = Vector.Zero;
 			Model.Markers.Clear();

@@ -131,6 +131,7 @@ namespace LudumDare48.Tests {
 				Assert.Contains("audio: collapse", printed);
 				Assert.True(level0.cubes[0].Position.Y < 0);
 				Assert.True(level0.cubes[0].Scale.LengthSquared < 30 * 30);
+				Assert.NotEqual(Vector.Zero, level0.cubes[0].Rotation);
 				game.Step(2);
 				Assert.Equal(30, Escape.map.TimeToCollapse);
 			}

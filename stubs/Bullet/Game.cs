@@ -15,7 +15,7 @@ namespace Bullet {
 		internal static Game Current;
 		internal List<Scene> Scenes = new List<Scene>();
 		static Window window;
-		internal static string title = "";
+		internal static string WindowTitle = "";
 		public static Vector ClearColor;
 		// Renderer state, kept and not used: the markers have no depth or blending.
 		internal static bool Blending, Additive, Depth = true;
@@ -32,7 +32,7 @@ namespace Bullet {
 
 		public static string Title {
 			set {
-				title = value;
+				WindowTitle = value;
 				if(window != null) window.Text = value;
 			}
 		}

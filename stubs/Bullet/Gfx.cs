@@ -69,7 +69,7 @@ namespace Bullet.gfx {
 		Font mono = new Font(FontFamily.GenericMonospace, 11);
 
 		public Window() {
-			Text = Game.title;
+			Text = Game.WindowTitle;
 			ClientSize = new Size(Settings.Width, Settings.Height);
 			DoubleBuffered = true;
 			KeyPreview = true;
