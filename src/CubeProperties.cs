@@ -67,7 +67,7 @@ namespace LudumDare48
 			// Each axis moves as sin((time + offset) * speed) * amount around Position. With the
 			// default amount of zero the cube stays still. Position itself never changes, so saved
 			// data stays fixed.
-			dynamicPosition = Position + new Vector(Calc.Sin((Time.Total + OscillationOffset.X) * OscillationSpeed.X) * OscillationAmount.X, 0, Calc.Sin((Time.Total + OscillationOffset.Z) * OscillationSpeed.Z) * OscillationAmount.Z);
+			dynamicPosition = Position + new Vector(Calc.Sin((Time.Total + OscillationOffset.X) * OscillationSpeed.X) * OscillationAmount.X, 0, Calc.Sin((Time.Total + OscillationOffset.Y) * OscillationSpeed.Y) * OscillationAmount.Y);
 			if(body != null)
 				body.Position = Escape.ToJVector(dynamicPosition);
 		}

@@ -128,7 +128,7 @@ namespace LudumDare48 {
 		}
 
 		public override void Render() {
-			TimeBar.Draw();
+			if(currentMap > 0) TimeBar.Draw();
 			base.Render();
 		}
 

@@ -171,7 +171,7 @@ namespace LudumDare48
 			{
 				if (Input.GetOnce(MouseButtons.Right))
 				{
-					ScaleCursor = current.Position;
+					ScaleCursor = Cursor;
 					originalScale = current.Scale;
 				}
 				// Same drag rule as placing, but measured against the live cursor, since the left

@@ -40,8 +40,8 @@ namespace LudumDare48 {
 		}
 
 		public override void Update() {
-			// A level with no timer can be collapsed with Escape, which ends it early.
-			if(Input.GetOnce(Keys.Escape) && noTime) {
+			// In the game, a level with no timer can be collapsed with Escape, which ends it early.
+			if(Input.GetOnce(Keys.Escape) && noTime && Escape.Running) {
 				Collapse();
 			}
 			foreach(CubeProperties c in cubes) c.Update();
@@ -129,7 +129,7 @@ namespace LudumDare48 {
 		}
 
 		public void RemovePatrolPath() {
-			patrolEnemies[patrolEnemies.Count - 1].RemoveLastPatrol();
+			if(patrolEnemies.Count > 0) patrolEnemies[patrolEnemies.Count - 1].RemoveLastPatrol();
 		}
 
 		public void AddChaser(Vector v) {

@@ -99,11 +99,13 @@ namespace LudumDare48.Tests {
 				Vector moved = Play.Point(new Vector(-20, 0, -5));
 				Hold(game, MouseButtons.Left, 0.05f);
 				Assert.Equal(moved, cube.Position);
+				Vector grip = Play.Point(moved + new Vector(1, 0, 1));
 				Input.Set(MouseButtons.Right, true);
 				game.Frame(Play.Delta);
+				Assert.Equal(size, cube.Scale);
 				Vector dragged = Play.Point(new Vector(-21, 0, -6));
 				Hold(game, MouseButtons.Right, 0.05f);
-				Assert.Equal(size + moved - dragged, cube.Scale);
+				Assert.Equal(size + grip - dragged, cube.Scale);
 				game.Press(Keys.C);
 				Assert.Equal(CubeProperties.CubeType.Sticky, cube.Type);
 			}
@@ -160,6 +162,9 @@ namespace LudumDare48.Tests {
 				game.Press(Keys.Back);
 				Assert.Equal(count + 1, Map.patrolEnemies.Count);
 				Assert.Equal(new[] { at, at }, Map.patrolEnemies.Last().PatrolPoints);
+				game.Press(Keys.PageUp);
+				game.Press(Keys.Back);
+				Assert.Empty(Map.patrolEnemies);
 			}
 		}
 
@@ -197,6 +202,8 @@ namespace LudumDare48.Tests {
 					Vector cube = Play.Point(new Vector(10, 0, 0));
 					game.Press(Keys.C);
 					game.Click(MouseButtons.Left);
+					game.Press(Keys.Escape);
+					game.Step(3);
 					game.Press(Keys.D2);
 					game.Press(Keys.D3);
 					game.Click(MouseButtons.Left);

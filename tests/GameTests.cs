@@ -177,12 +177,12 @@ namespace LudumDare48.Tests {
 		[Fact]
 		public void OscillatingCubesMoveWithTheirBodies() {
 			using(Game game = Play.Start(1)) {
-				CubeProperties cube = Escape.map.cubes.First(c => c.OscillationAmount.Z != 0);
+				CubeProperties cube = Escape.map.cubes.First(c => c.OscillationAmount.Y != 0);
 				RigidBody body = Escape.Physics.Bodies.Where(b => b.IsStatic).ElementAt(Escape.map.cubes.IndexOf(cube));
 				float furthest = 0;
 				for(int frame = 0; frame < 120; ++frame) {
 					game.Frame(Play.Delta);
-					float offset = Calc.Sin((Time.Total + cube.OscillationOffset.Z) * cube.OscillationSpeed.Z) * cube.OscillationAmount.Z;
+					float offset = Calc.Sin((Time.Total + cube.OscillationOffset.Y) * cube.OscillationSpeed.Y) * cube.OscillationAmount.Y;
 					Assert.Equal(cube.Position.Z + offset, body.Position.Z, 3);
 					Assert.Equal(cube.Position.X, body.Position.X);
 					furthest = System.Math.Max(furthest, System.Math.Abs(offset));

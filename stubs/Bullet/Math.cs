@@ -56,19 +56,19 @@ namespace Bullet {
 	}
 
 	public struct Vector2 {
-		public float X, Z;
+		public float X, Y;
 
-		public Vector2(float x, float z) {
+		public Vector2(float x, float y) {
 			X = x;
-			Z = z;
+			Y = y;
 		}
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) {
-			return new Vector2(a.X + b.X, a.Z + b.Z);
+			return new Vector2(a.X + b.X, a.Y + b.Y);
 		}
 
 		public override string ToString() {
-			return "(" + X + ", " + Z + ")";
+			return "(" + X + ", " + Y + ")";
 		}
 	}
 
