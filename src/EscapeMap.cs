@@ -125,11 +125,11 @@ namespace LudumDare48 {
 
 		public void AddPatrolPath(Vector v) {
 			if(patrolEnemies.Count == 0) AddPatrol();
-			patrolEnemies[patrolEnemies.Count - 1].AddPatrol(v);
+			patrolEnemies[patrolEnemies.Count - 1].AddPatrolPoint(v);
 		}
 
 		public void RemovePatrolPath() {
-			if(patrolEnemies.Count > 0) patrolEnemies[patrolEnemies.Count - 1].RemoveLastPatrol();
+			if(patrolEnemies.Count > 0) patrolEnemies[patrolEnemies.Count - 1].RemoveLastPatrolPoint();
 		}
 
 		public void AddChaser(Vector v) {

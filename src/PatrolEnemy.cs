@@ -47,12 +47,12 @@ namespace LudumDare48 {
 			base.Update();
 		}
 
-		public void AddPatrol(Vector vec) {
+		public void AddPatrolPoint(Vector vec) {
 			if(PatrolPoints.Count == 0) pos = vec;
 			PatrolPoints.Add(vec);
 		}
 
-		public void RemoveLastPatrol() {
+		public void RemoveLastPatrolPoint() {
 			if(PatrolPoints.Count < 1) return;
 			PatrolPoints.RemoveAt(PatrolPoints.Count - 1);
 			// Keeps target a valid index after removing the point it pointed at.
