@@ -33,11 +33,11 @@ namespace LudumDare48 {
 		public override void Update() {
 			if(body != null) {
 				if(Calc.LessDistance(Escape.Player.Position, Escape.ToVector(body.Position), aggroRange)) {
-					Vector v3 = (Escape.Player.Position - Escape.ToVector(body.Position)).Normalize();
+					Vector direction = (Escape.Player.Position - Escape.ToVector(body.Position)).Normalize();
 					// Reactivate the body, since the world allows deactivation and a sleeping body
 					// ignores the force.
 					body.IsActive = true;
-					body.AddForce(Escape.ToJVector(v3) * 8.0f);
+					body.AddForce(Escape.ToJVector(direction) * 8.0f);
 				}
 				
 				// Subtracting Y from itself pins the body to Y = 0, so forces and collisions never
