@@ -59,7 +59,7 @@ namespace LudumDare48 {
 			if(collapse && cubes.Count > 0) {
 				collapseIndex++;
 				// Clamp so the loop below never indexes past the last cube.
-				if(!(collapseIndex < cubes.Count)) {
+				if(collapseIndex >= cubes.Count) {
 					collapseIndex = cubes.Count;
 				}
 				for(int i = 0; i < collapseIndex; ++i) {

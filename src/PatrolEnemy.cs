@@ -56,7 +56,7 @@ namespace LudumDare48 {
 			if(PatrolPoints.Count < 1) return;
 			PatrolPoints.RemoveAt(PatrolPoints.Count - 1);
 			// Keeps target a valid index after removing the point it pointed at.
-			if(!(target < PatrolPoints.Count)) target = 0;
+			if(target >= PatrolPoints.Count) target = 0;
 		}
 
 		public override void Render() {

@@ -60,11 +60,10 @@ namespace LudumDare48 {
 					body.IsActive = true;
 					body.AddForce(new JVector(d.X, d.Y, d.Z) * 4.0f);
 				}
-				float v = 0;
 				// The speed is capped at 20; the check compares squared values so no square root
 				// is needed.
 				float maxlength = 20.0f * 20.0f;
-				if((v = body.LinearVelocity.LengthSquared()) > maxlength) {
+				if(body.LinearVelocity.LengthSquared() > maxlength) {
 					JVector vel = body.LinearVelocity;
 					vel.Normalize();
 					body.LinearVelocity = vel * Calc.Sqrt(maxlength);
